@@ -1,0 +1,33 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Common;
+using System.Linq;
+using System.Data.Metadata.Edm;
+using System.Data.Mapping;
+using System.Reflection;
+
+namespace IxraNo.Data
+{
+    public class TypeAdapter : IEntity
+    {
+        private Type Type { get; set; }
+
+        public TypeAdapter(Type type)
+        {
+            Type = type;
+        }
+        public string Name { get { return Type.Name; } }
+
+        /// <summary>
+        /// Indexers are skipped because they need arguments. Each name is both column name and
+        /// accessor, and a new list is built on every call.
+        /// </summary>
+        public IList<Property> Properties { get {
+            return Type
+                .GetProperties()
+                .Where(property => !property.GetIndexParameters().Any())
+                .Select(property => new Property(property.Name, property.Name))
+                .ToList();
+        } }
+    }
+}
