@@ -28,7 +28,7 @@ namespace IxraNo.Providers.AmazonS3
 
         private static string GetProviderProperty(string propertyName)
         {
-            return ((AmazonS3AuthorizationProvider)AmazonS3AuthorizationProvider.Instance()).Settings[propertyName];
+            return ((AmazonS3AuthorizationProvider)AmazonS3AuthorizationProvider.Instance()).Settings.TryGetValue(propertyName, out string value) ? value : null;
         }
 
         /// <summary>

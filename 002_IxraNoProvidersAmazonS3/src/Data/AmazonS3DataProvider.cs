@@ -11,7 +11,6 @@ using DotNetNuke.Data;
 using DotNetNuke.Entities.Portals;
 using DotNetNuke.Entities.Profile;
 using DotNetNuke.Entities.Users;
-using DotNetNuke.Framework.Providers;
 using LitS3;
 
 namespace IxraNo.Providers.AmazonS3.Data

@@ -40,7 +40,7 @@ namespace IxraNo.Data
             CodeConstructor constructor = new CodeConstructor();
             // entity.Name is emitted unqualified, so the generated file compiles only if that name
             // resolves from IxraNo.Data.DataReaders.
-            CodeParameterDeclarationExpression parameter = new CodeParameterDeclarationExpression(string.Format(System.Globalization.CultureInfo.InvariantCulture, "System.Collections.Generic.IEnumerable<{0}>", entity.Name), "entities");
+            CodeParameterDeclarationExpression parameter = new CodeParameterDeclarationExpression(new CodeTypeReference("System.Collections.Generic.IEnumerable", new CodeTypeReference(entity.Name)), "entities");
             CodeVariableReferenceExpression parameterReference = new CodeVariableReferenceExpression("entities");
             CodeMemberProperty members = new CodeMemberProperty();
             CodeTypeReference membersReturnType = new CodeTypeReference(typeof(IList<string>));
@@ -57,7 +57,7 @@ namespace IxraNo.Data
             CodeThrowExceptionStatement exceptionThrow = new CodeThrowExceptionStatement(new CodeObjectCreateExpression(new CodeTypeReference(typeof(KeyNotFoundException))));
 
             type.Attributes = MemberAttributes.Public;
-            type.BaseTypes.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "IxraNo.Data.TypedDataReaderAdapterBase<{0}>", entity.Name));
+            type.BaseTypes.Add(new CodeTypeReference("IxraNo.Data.TypedDataReaderAdapterBase", new CodeTypeReference(entity.Name)));
             type.Members.Add(memberListDeclaration);
             type.Members.Add(constructor);
             type.Members.Add(getValueMethod);

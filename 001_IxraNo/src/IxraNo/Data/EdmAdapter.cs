@@ -14,7 +14,7 @@ namespace IxraNo.Data
     {
         private IEnumerable<Property> relationshipProperties;
 
-        protected System.Data.Metadata.Edm.EntityType Entity { get; set; }
+        protected System.Data.Entity.Core.Metadata.Edm.EntityType Entity { get; set; }
 
         public static IEnumerable<IEntity> LoadEntities(string edmxFileName)
         {
@@ -33,10 +33,10 @@ namespace IxraNo.Data
             WriteCssdlContent(edmxMetadata, mslFilename);
 
             // All three files are closed by their using blocks before the workspace reads them.
-            Workspace = new System.Data.Metadata.Edm.MetadataWorkspace(new[] { csdlFilename, ssdlFilename, mslFilename }, Enumerable.Empty<System.Reflection.Assembly>());
+            Workspace = new System.Data.Entity.Core.Metadata.Edm.MetadataWorkspace(new[] { csdlFilename, ssdlFilename, mslFilename }, Enumerable.Empty<System.Reflection.Assembly>());
 
             // Runs lazily, so each enumeration of the result creates new adapters.
-            return Workspace.GetItems<System.Data.Metadata.Edm.EntityType>(System.Data.Metadata.Edm.DataSpace.CSpace).Select<System.Data.Metadata.Edm.EntityType, EdmAdapter>(entity => new EdmAdapter(entity)).Cast<IEntity>();
+            return Workspace.GetItems<System.Data.Entity.Core.Metadata.Edm.EntityType>(System.Data.Entity.Core.Metadata.Edm.DataSpace.CSpace).Select<System.Data.Entity.Core.Metadata.Edm.EntityType, EdmAdapter>(entity => new EdmAdapter(entity)).Cast<IEntity>();
         }
 
         private static void WriteCsdlContent(System.Xml.Linq.XDocument edmxMetadata, string csdlFilename)
@@ -93,11 +93,11 @@ namespace IxraNo.Data
             }
         }
 
-        public static System.Data.Metadata.Edm.MetadataWorkspace Workspace { get; private set; }
+        public static System.Data.Entity.Core.Metadata.Edm.MetadataWorkspace Workspace { get; private set; }
         
         internal static string StorageNamespace { get; private set; }
 
-        protected EdmAdapter(System.Data.Metadata.Edm.EntityType entity)
+        protected EdmAdapter(System.Data.Entity.Core.Metadata.Edm.EntityType entity)
         {
             Entity = entity;
         }

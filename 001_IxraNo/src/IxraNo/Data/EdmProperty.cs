@@ -1,7 +1,7 @@
 using System;
 using System.Data.Common;
-using System.Data.Metadata.Edm;
-using System.Data.Mapping;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Data.Entity.Core.Mapping;
 using System.CodeDom;
 using System.Globalization;
 

@@ -1,6 +1,6 @@
 using System.Data.Common;
-using System.Data.Metadata.Edm;
-using System.Data.Mapping;
+using System.Data.Entity.Core.Metadata.Edm;
+using System.Data.Entity.Core.Mapping;
 using System.CodeDom;
 
 namespace IxraNo.Data
