@@ -47,7 +47,6 @@ namespace DotNetNuke.Entities.Users
 
         public static void AddUser(UserInfo user)
         {
-            users.RemoveAll(other => other.PortalID == user.PortalID && other.UserID == user.UserID);
             users.Add(user);
         }
 

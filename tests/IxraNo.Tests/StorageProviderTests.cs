@@ -91,7 +91,7 @@ namespace IxraNo.Tests
 
         private int FileId(string bucket, string fileName)
         {
-            return (int)Column(provider.GetFiles(0, FolderId("Amazon.S3/" + bucket + "/")), "FileID").Single(id => (string)Column(provider.GetFileById((int)id, 0), "FileName").Single() == fileName);
+            return (int)Column(provider.GetFile(fileName, 0, FolderId("Amazon.S3/" + bucket + "/")), "FileID").Single();
         }
 
         [Fact]
@@ -132,9 +132,8 @@ namespace IxraNo.Tests
 
             Assert.Equal(new object[] { "a.txt" }, Column(provider.GetFiles(0, alphaId), "FileName"));
             Assert.Equal(new object[] { 5L }, Column(provider.GetFile("a.txt", 0, alphaId), "Size"));
-            int fileId = (int)Column(provider.GetFile("a.txt", 0, alphaId), "FileID").Single();
-            Assert.Equal(new object[] { "Amazon.S3/alpha/" }, Column(provider.GetFileById(fileId, 0), "Folder"));
-            Assert.NotEqual(fileId, FileId("beta", "b.txt"));
+            Assert.Equal(new object[] { "b.txt" }, Column(provider.GetFileById(FileId("beta", "b.txt"), 0), "FileName"));
+            Assert.Equal(new object[] { "Amazon.S3/alpha/" }, Column(provider.GetFileById(FileId("alpha", "a.txt"), 0), "Folder"));
         }
 
         [Fact]
