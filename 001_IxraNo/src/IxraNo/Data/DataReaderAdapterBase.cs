@@ -18,7 +18,6 @@ namespace IxraNo.Data
 
         protected DataReaderAdapterBase(IEnumerable rows)
         {
-            if (rows == null) throw new ArgumentNullException("rows");
             this.rows = rows.Cast<object>().ToList();
         }
 
