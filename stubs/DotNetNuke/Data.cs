@@ -47,14 +47,9 @@ namespace DotNetNuke.Data
             return Rows(files.Where(file => file.FileName == FileName && file.PortalID == PortalId && file.FolderID == FolderID));
         }
 
-        private static IDataReader FileRow(int FileId, int PortalId)
-        {
-            return Rows(files.Where(file => file.FileID == FileId && file.PortalID == PortalId));
-        }
-
         public virtual IDataReader GetFileById(int FileId, int PortalId)
         {
-            return FileRow(FileId, PortalId);
+            return Rows(files.Where(file => file.FileID == FileId && file.PortalID == PortalId));
         }
 
         /// <summary>
@@ -62,7 +57,7 @@ namespace DotNetNuke.Data
         /// </summary>
         public virtual IDataReader GetFileContent(int FileId, int PortalId)
         {
-            return FileRow(FileId, PortalId);
+            return GetFileById(FileId, PortalId);
         }
 
         public virtual IDataReader GetFiles(int PortalId, int FolderID)

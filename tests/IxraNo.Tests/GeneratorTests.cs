@@ -15,6 +15,8 @@ namespace IxraNo
         public string Name { get; set; }
         public int Age { get; set; }
         public string Nickname { get; set; }
+        public static int Count { get; set; }
+        public string Password { set { } }
     }
 }
 
@@ -45,7 +47,7 @@ namespace IxraNo.Tests
         {
             string folder = Programs.NewFolder();
             string testAssembly = Programs.Built("IxraNo.Tests.dll");
-            Generate(folder, "/assembly:" + testAssembly + " /entities:^Person$ /output:Readers.out");
+            Generate(folder, "/assembly:" + testAssembly + " /entities:^Person$ \" /output:Readers.out\"");
             File.Move(Path.Combine(folder, "Readers.out"), Path.Combine(folder, "Readers.cs"));
 
             Type readerType = Programs.Compile(Path.Combine(folder, "Readers.cs"), testAssembly).GetType("IxraNo.Data.DataReaders.PersonDataReader");
@@ -98,6 +100,10 @@ namespace IxraNo.Tests
             }
             using (var reader = (IDataReader)Activator.CreateInstance(readers.GetType("IxraNo.Data.DataReaders.ParentDataReader"), (object)new[] { Parent.CreateParent(7) }))
                 Assert.Equal(new[] { "ParentId", "ParentData" }, new[] { reader.GetName(0), reader.GetName(1) });
+
+            File.WriteAllText(Path.Combine(folder, "Names.edmx"), File.ReadAllText(Path.Combine(folder, "SampleModel.edmx")).Replace("ParentData", "ParentDat\u00e4"));
+            Programs.Run("env", "LC_ALL=C mono \"" + Programs.Built(Generator) + "\" /entities:Names.edmx /output:Names.cs", folder);
+            Assert.Contains("Adaptee.ParentDat\u00e4", File.ReadAllText(Path.Combine(folder, "Names.cs")));
         }
 
         [Fact]

@@ -132,6 +132,8 @@ namespace IxraNo.Tests
 
             Assert.Equal(new object[] { "a.txt" }, Column(provider.GetFiles(0, alphaId), "FileName"));
             Assert.Equal(new object[] { 5L }, Column(provider.GetFile("a.txt", 0, alphaId), "Size"));
+            Assert.Empty(Column(provider.GetFile("none.txt", 0, alphaId), "Size"));
+            Assert.Empty(Column(provider.GetFileById(int.MinValue, 0), "FileName"));
             Assert.Equal(new object[] { "b.txt" }, Column(provider.GetFileById(FileId("beta", "b.txt"), 0), "FileName"));
             Assert.Equal(new object[] { "Amazon.S3/alpha/" }, Column(provider.GetFileById(FileId("alpha", "a.txt"), 0), "Folder"));
         }
@@ -141,6 +143,7 @@ namespace IxraNo.Tests
         {
             int fileId = FileId("alpha", "a.txt");
             Assert.Equal("hello", Encoding.UTF8.GetString((byte[])Column(provider.GetFileContent(fileId, 0), "Content").Single()));
+            Assert.Empty(Column(provider.GetFileContent(int.MinValue, 0), "Content"));
 
             var response = new HttpResponse(new StringWriter());
             HttpContext.Current = new HttpContext(new HttpRequest("LinkClick.aspx", "http://portal/LinkClick.aspx?fileticket=abc", "fileticket=abc"), response);

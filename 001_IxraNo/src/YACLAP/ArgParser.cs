@@ -60,7 +60,7 @@ namespace YACLAP
 					{							
 						//true if the switch is a parameter or /?
 						if (currArg.Trim().IndexOf(argDelimiter) == 0)   
-							arguments.Add(currArg.Substring(1));
+							arguments.Add(currArg.Trim().Substring(1));
 					}//else
 				}//foreach
 	        

@@ -22,9 +22,10 @@ namespace IxraNo.Providers.AmazonS3.Data
     public class AmazonS3DataProvider : SqlDataProvider
     {
         /// <summary>
-        /// Static and unlocked, so the profile check runs about once per application domain.
+        /// Static and read under ensureLock, so the profile check runs once per application domain.
         /// </summary>
         private static bool isEnsured;
+        private static readonly object ensureLock = new object();
 
         public override System.Collections.Generic.Dictionary<string, string> Settings
         {
@@ -153,11 +154,11 @@ namespace IxraNo.Providers.AmazonS3.Data
 
         private static IDataReader GetFile(string fileName, int portalId, Bucket bucket)
         {
-            // Single throws when no object or more than one object has that name.
+            // A name that no object has gives a reader without rows.
             return PortalSettings.Current.S3Service().ListObjects(bucket.Name, null)
                                                      .OfType<ObjectEntry>()
-                                                     .Single(entry => entry.Name == fileName)
-                                                     .ToS3File(portalId, bucket.Name)
+                                                     .Where(entry => entry.Name == fileName)
+                                                     .Select(entry => entry.ToS3File(portalId, bucket.Name))
                                                      .ToReader();
         }
 
@@ -171,24 +172,29 @@ namespace IxraNo.Providers.AmazonS3.Data
 
         private static BucketObjectPair GetBucketObjectPair(int FileId, IEnumerable<Bucket> buckets)
         {
-            // Scans every object in every bucket; Single throws unless exactly one object maps to
-            // the id, which happens when ETags repeat.
+            // Scans every object in every bucket; null when no object maps to the id, the first
+            // when ETags repeat.
             return buckets.SelectMany(bucket => PortalSettings.Current.S3Service().ListObjects(bucket.Name, null)
                                                                                   .OfType<ObjectEntry>()
                                                                                   .Where(entry => entry.FileId() == FileId)
                                                                                   .Select(entry => new BucketObjectPair(bucket, entry)))
-                          .Single();
+                          .FirstOrDefault();
         }
 
         private static IDataReader GetFileById(int FileId, int PortalId, IEnumerable<Bucket> buckets)
         {
-            return GetBucketObjectPair(FileId, buckets).ToS3File(PortalId).ToReader();
+            var bucketObjectPair = GetBucketObjectPair(FileId, buckets);
+            if (bucketObjectPair == null)
+                return Enumerable.Empty<S3File>().ToReader();
+            return bucketObjectPair.ToS3File(PortalId).ToReader();
         }
 
         protected virtual IDataReader GetS3FileContent(int fileId, int portalId)
         {
             var service = PortalSettings.Current.S3Service();
             var bucketObjectPair = GetBucketObjectPair(fileId, service.GetAllBuckets());
+            if (bucketObjectPair == null)
+                return Enumerable.Empty<S3File>().ToReader();
             var s3File = bucketObjectPair.ToS3File(portalId);
 
             s3File.Content = service.GetObjectBytes(bucketObjectPair.Bucket.Name, bucketObjectPair.ObjectEntry.Key);
@@ -199,12 +205,14 @@ namespace IxraNo.Providers.AmazonS3.Data
         private static IDataReader RedirectToFileContent(int FileId, HttpContext context)
         {
             var bucketObjectPair = GetBucketObjectPair(FileId, PortalSettings.Current.S3Service().GetAllBuckets());
+            if (bucketObjectPair == null)
+                return Enumerable.Empty<S3File>().ToReader();
 
             // A permanent redirect to the public object URL; the object must be readable there for
             // the client to fetch it.
             context.Response.StatusCode = 301;
             context.Response.Status = "301 Moved Permanently";
-            context.Response.RedirectLocation = string.Format(CultureInfo.InvariantCulture, "https://s3.amazonaws.com/{0}/{1}", bucketObjectPair.Bucket.Name, bucketObjectPair.ObjectEntry.Name);
+            context.Response.RedirectLocation = string.Format(CultureInfo.InvariantCulture, "https://s3.amazonaws.com/{0}/{1}", bucketObjectPair.Bucket.Name, Uri.EscapeDataString(bucketObjectPair.ObjectEntry.Name));
             // End stops the response here, so the empty reader below is returned only if End does
             // not throw.
             context.Response.End();
@@ -222,6 +230,7 @@ namespace IxraNo.Providers.AmazonS3.Data
 
         protected virtual void EnsureS3ProfileProperties()
         {
+            lock (ensureLock)
             if (!isEnsured)
             {
                 // The flag is set before the loop, so a failure part way through is not retried.

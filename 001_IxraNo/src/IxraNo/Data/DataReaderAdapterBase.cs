@@ -26,11 +26,7 @@ namespace IxraNo.Data
         /// </summary>
         protected object Current
         {
-            get
-            {
-                if (position < 0 || position >= rows.Count) throw new InvalidOperationException("No current row; call Read first.");
-                return rows[position];
-            }
+            get { return rows[position]; }
         }
 
         /// <summary>
@@ -92,27 +88,8 @@ namespace IxraNo.Data
         public long GetInt64(int i) { return (long)GetValue(i); }
         public string GetString(int i) { return (string)GetValue(i); }
 
-        public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferoffset, int length)
-        {
-            return CopyArray((byte[])GetValue(i), fieldOffset, buffer, bufferoffset, length);
-        }
-
-        public long GetChars(int i, long fieldoffset, char[] buffer, int bufferoffset, int length)
-        {
-            return CopyArray(GetString(i).ToCharArray(), fieldoffset, buffer, bufferoffset, length);
-        }
-
-        /// <summary>
-        /// Without a buffer, gives the whole length, as IDataRecord asks.
-        /// </summary>
-        private static long CopyArray<TElement>(TElement[] source, long sourceOffset, TElement[] buffer, int bufferOffset, int length)
-        {
-            if (buffer == null) return source.Length;
-            int count = (int)Math.Max(0, Math.Min(length, source.Length - sourceOffset));
-            Array.Copy(source, sourceOffset, buffer, bufferOffset, count);
-            return count;
-        }
-
+        public long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferoffset, int length) { throw new NotSupportedException(); }
+        public long GetChars(int i, long fieldoffset, char[] buffer, int bufferoffset, int length) { throw new NotSupportedException(); }
         public IDataReader GetData(int i) { throw new NotSupportedException(); }
         public DataTable GetSchemaTable() { throw new NotSupportedException(); }
         public bool NextResult() { return false; }

@@ -44,8 +44,8 @@ namespace IxraNo.Data
             System.Xml.Linq.XNamespace edmxNamespace = "http://schemas.microsoft.com/ado/2007/06/edmx";
             System.Xml.Linq.XNamespace edmNamespace = "http://schemas.microsoft.com/ado/2006/04/edm";
 
-            // Encoding.Default is the system ANSI code page.
-            using (var writer = new System.Xml.XmlTextWriter(csdlFilename, System.Text.Encoding.Default))
+            // UTF-8, the encoding an XML file without a declaration is read back in.
+            using (var writer = new System.Xml.XmlTextWriter(csdlFilename, System.Text.Encoding.UTF8))
             {
                 // Element returns null when a step is absent. An EDMX without this exact path and
                 // these namespace versions ends in NullReferenceException.
@@ -68,7 +68,7 @@ namespace IxraNo.Data
                 .Element(edmxNamespace + "StorageModels")
                 .Element(ssdlNamespace + "Schema");
                 
-            using (var writer = new System.Xml.XmlTextWriter(ssdlFilename, System.Text.Encoding.Default))
+            using (var writer = new System.Xml.XmlTextWriter(ssdlFilename, System.Text.Encoding.UTF8))
             {
                 schema.WriteTo(writer);
             }
@@ -83,7 +83,7 @@ namespace IxraNo.Data
             System.Xml.Linq.XNamespace edmxNamespace = "http://schemas.microsoft.com/ado/2007/06/edmx";
             System.Xml.Linq.XNamespace mslNamespace = "urn:schemas-microsoft-com:windows:storage:mapping:CS";
 
-            using (var writer = new System.Xml.XmlTextWriter(cssdlFilename, System.Text.Encoding.Default))
+            using (var writer = new System.Xml.XmlTextWriter(cssdlFilename, System.Text.Encoding.UTF8))
             {
                 edmxMetadata.Element(edmxNamespace + "Edmx")
                     .Element(edmxNamespace + "Runtime")

@@ -19,13 +19,14 @@ namespace IxraNo.Data
         public string Name { get { return Type.Name; } }
 
         /// <summary>
-        /// Indexers are skipped because they need arguments. Each name is both column name and
-        /// accessor, and a new list is built on every call.
+        /// Static, getter-less and indexed properties are skipped, as generated code can't read them
+        /// from an instance. Each name is both column name and accessor, and a new list is built on
+        /// every call.
         /// </summary>
         public IList<Property> Properties { get {
             return Type
-                .GetProperties()
-                .Where(property => !property.GetIndexParameters().Any())
+                .GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(property => property.GetGetMethod() != null && !property.GetIndexParameters().Any())
                 .Select(property => new Property(property.Name, property.Name))
                 .ToList();
         } }
