@@ -30,7 +30,7 @@ namespace IxraNo.Data
             // "{StorageNamespace}.{Name}" from it.
             StorageNamespace = WriteSsdlContent(edmxMetadata, ssdlFilename);
             WriteCsdlContent(edmxMetadata, csdlFilename);
-            WriteCssdlContent(edmxMetadata, mslFilename);
+            WriteMslContent(edmxMetadata, mslFilename);
 
             // All three files are closed by their using blocks before the workspace reads them.
             Workspace = new System.Data.Entity.Core.Metadata.Edm.MetadataWorkspace(new[] { csdlFilename, ssdlFilename, mslFilename }, Enumerable.Empty<System.Reflection.Assembly>());
@@ -78,12 +78,12 @@ namespace IxraNo.Data
             return schema.Attribute("Namespace").Value;
         }
 
-        private static void WriteCssdlContent(System.Xml.Linq.XDocument edmxMetadata, string cssdlFilename)
+        private static void WriteMslContent(System.Xml.Linq.XDocument edmxMetadata, string mslFilename)
         {
             System.Xml.Linq.XNamespace edmxNamespace = "http://schemas.microsoft.com/ado/2007/06/edmx";
             System.Xml.Linq.XNamespace mslNamespace = "urn:schemas-microsoft-com:windows:storage:mapping:CS";
 
-            using (var writer = new System.Xml.XmlTextWriter(cssdlFilename, System.Text.Encoding.UTF8))
+            using (var writer = new System.Xml.XmlTextWriter(mslFilename, System.Text.Encoding.UTF8))
             {
                 edmxMetadata.Element(edmxNamespace + "Edmx")
                     .Element(edmxNamespace + "Runtime")
