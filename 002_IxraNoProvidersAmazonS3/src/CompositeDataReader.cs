@@ -154,7 +154,7 @@ namespace IxraNo.Providers.AmazonS3
         public object GetValue(int i) { return Enumerator.Current.GetValue(i); }
         public int GetValues(object[] values) { return Enumerator.Current.GetValues(values); }
         public bool IsDBNull(int i) { return Enumerator.Current.IsDBNull(i); }
-        public object this[string name] { get { return ((IDataRecord)Enumerator.Current)[name]; } }
-        public object this[int i] { get { return ((IDataRecord)Enumerator.Current)[i]; } }
+        public object this[string name] { get { return Enumerator.Current[name]; } }
+        public object this[int i] { get { return Enumerator.Current[i]; } }
     }
 }

@@ -236,7 +236,7 @@ namespace IxraNo.Providers.AmazonS3.Data
                 // The flag is set before the loop, so a failure part way through is not retried.
                 isEnsured = true;
 
-                foreach (PortalInfo portal in new PortalController().GetPortals().Cast<PortalInfo>())
+                foreach (PortalInfo portal in new PortalController().GetPortals())
                 {
                     Extensions.EnsureProfilePropertyExists(AmazonS3Extensions.S3KeyProfilePropertyName, portal.PortalID);
                     Extensions.EnsureProfilePropertyExists(AmazonS3Extensions.S3SecretProfilePropertyName, portal.PortalID);

@@ -36,7 +36,7 @@ namespace IxraNo.Data
             Workspace = new System.Data.Entity.Core.Metadata.Edm.MetadataWorkspace(new[] { csdlFilename, ssdlFilename, mslFilename }, Enumerable.Empty<System.Reflection.Assembly>());
 
             // Runs lazily, so each enumeration of the result creates new adapters.
-            return Workspace.GetItems<System.Data.Entity.Core.Metadata.Edm.EntityType>(System.Data.Entity.Core.Metadata.Edm.DataSpace.CSpace).Select<System.Data.Entity.Core.Metadata.Edm.EntityType, EdmAdapter>(entity => new EdmAdapter(entity)).Cast<IEntity>();
+            return Workspace.GetItems<System.Data.Entity.Core.Metadata.Edm.EntityType>(System.Data.Entity.Core.Metadata.Edm.DataSpace.CSpace).Select(entity => new EdmAdapter(entity));
         }
 
         private static void WriteCsdlContent(System.Xml.Linq.XDocument edmxMetadata, string csdlFilename)

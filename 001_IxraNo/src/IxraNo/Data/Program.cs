@@ -44,7 +44,7 @@ namespace IxraNo.Data
                             where Regex.IsMatch(type.Name, typeRegEx)
                             select type;
 
-                entities = types.Select<Type, TypeAdapter>(type => new TypeAdapter(type)).Cast<IEntity>();
+                entities = types.Select(type => new TypeAdapter(type));
                 Console.WriteLine("Using assembly: " + assembly.GetName().Name);
             }
             else
